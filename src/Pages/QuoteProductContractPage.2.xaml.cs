@@ -1,18 +1,59 @@
-using PriraZo.ViewModels.Quotes;
-
 using Telerik.XamarinForms.Chart;
-using Telerik.XamarinForms.Common;
+using Telerik.XamarinForms.Input;
+using Telerik.XamarinForms.Primitives;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 namespace PriraZo.Pages
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class QuoteProductContractPage : ContentPage
     {
         public QuoteProductContractPage()
         {
             InitializeComponent();
+        }
+
+        private StackLayout DayChartPlaceholder, WeekChartPlaceholder, MonthChartPlaceholder, YearChartPlaceholder;
+
+        /// <summary>
+        /// The contract picker, the quote header, then one tab per range holding its chart.
+        /// </summary>
+        private void InitializeComponent()
+        {
+            this.SetBinding(TitleProperty, "Title");
+            var picker = new RadListPicker { DisplayMemberPath = "symbol", DisplayTemplate = CreateProductContractTemplate() };
+            picker.SetBinding(RadListPicker.ItemsSourceProperty, "RelatedContracts");
+            picker.SelectionChanged += Contract_Picker_SelectedIndexChanged;
+
+            var name = new Label { TextColor = GetResourceColor("DarkTextColor") };
+            name.SetDynamicResource(StyleProperty, "TitleStyle");
+            name.SetBinding(Label.TextProperty, "Quote.name");
+            var price = new Label { FontSize = Device.GetNamedSize(NamedSize.Large, typeof(Label)) };
+            price.SetBinding(Label.TextProperty, new Binding("Quote.lastPrice", stringFormat: "{0:0.00}"));
+            price.SetBinding(Label.TextColorProperty, "Quote.color");
+            var change = new Label();
+            change.SetBinding(Label.TextProperty, "Quote.FullPrice");
+            change.SetBinding(Label.TextColorProperty, "Quote.color");
+            var time = new Label { FontSize = Device.GetNamedSize(NamedSize.Micro, typeof(Label)), TextColor = GetResourceColor("LightTextColor") };
+            time.SetBinding(Label.TextProperty, "Quote.tradeTimestamp");
+
+            var tabs = new RadTabView();
+            StackLayout Tab(string text)
+            {
+                var placeholder = new StackLayout();
+                tabs.Items.Add(new TabViewItem { Header = new TabViewHeaderItem { Text = text, ControlTemplate = CreateHeaderItemTemplate() }, Content = placeholder });
+                return placeholder;
+            }
+            DayChartPlaceholder = Tab("Day");
+            WeekChartPlaceholder = Tab("Week");
+            MonthChartPlaceholder = Tab("Month");
+            YearChartPlaceholder = Tab("Year");
+
+            Content = new ScrollView
+            {
+                BackgroundColor = GetResourceColor("LightBackgroundColor"),
+                Content = new StackLayout { Padding = new Thickness(20, 10), Children = { picker, name, price, change, time, tabs } }
+            };
         }
 
         private ControlTemplate CreateHeaderItemTemplate()

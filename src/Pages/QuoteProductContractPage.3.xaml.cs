@@ -1,18 +1,11 @@
 using PriraZo.Controls;
-using Telerik.XamarinForms.ConversationalUIControl;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace PriraZo.Pages
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class QuoteProductContractPage : ContentPage
     {
-        public QuoteProductContractPage()
-        {
-            InitializeComponent();
-        }
-
         /// <summary>
         /// Builds the header row of a collapsible contract picker: a grey contract label with a
         /// drop-down arrow, where tapping anywhere on the row runs the templated control's
@@ -54,8 +47,8 @@ namespace PriraZo.Pages
                     HorizontalOptions = LayoutOptions.End,
                     VerticalOptions = LayoutOptions.Center
                 };
-                arrow.SetDynamicResource(Icon.IconColorProperty, "MediumGrayTextColor");
-                arrow.SetValue(Icon.ResourceIdProperty, "arrow-drop-down");
+                arrow.SetDynamicResource(Controls.Icon.IconColorProperty, "MediumGrayTextColor");
+                arrow.SetValue(Controls.Icon.ResourceIdProperty, "arrow-drop-down");
                 header.Children.Add(arrow);
 
                 return header;

@@ -2,13 +2,10 @@ using System.Collections.Generic;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Xamarin.Forms.PlatformConfiguration;
-using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
 using PriraZo.Controls;
-using PriraZo.Models.Quote;
 
 namespace PriraZo.Pages
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
 	public partial class QuoteProductContractPage : ContentPage
 	{
 		/// <summary>
@@ -46,8 +43,8 @@ namespace PriraZo.Pages
 				var arrowIcon = new Icon();
 				arrowIcon.SetValue(VisualElement.HeightRequestProperty, 20d);
 				arrowIcon.SetValue(View.HorizontalOptionsProperty, LayoutOptions.End);
-				arrowIcon.SetValue(Icon.IconColorProperty, FindStaticResource("MediumGrayTextColor"));
-				arrowIcon.SetValue(Icon.ResourceIdProperty, "arrow-drop-down");
+				arrowIcon.SetValue(Controls.Icon.IconColorProperty, FindStaticResource("MediumGrayTextColor"));
+				arrowIcon.SetValue(Controls.Icon.ResourceIdProperty, "arrow-drop-down");
 				arrowIcon.SetValue(View.VerticalOptionsProperty, LayoutOptions.Center);
 				arrowIcon.SetValue(VisualElement.WidthRequestProperty, 20d);
 				layout.Children.Add(arrowIcon);

@@ -3,16 +3,14 @@ using Plugin.Connectivity;
 using System;
 
 using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
 
 using PriraZo.ViewModels;
 using PriraZo.Views.Quotes;
 using PriraZo.Models.Barchart;
 using PriraZo.Helpers;
 using System.Collections.Specialized;
-using SkiaSharp;
 using Xamarin.Essentials;
-using Android.Content;
-using static Android.Graphics.Bitmap;
 using Orientation = Xamarin.Forms.StackOrientation;
 
 namespace PriraZo.Pages
@@ -36,6 +34,7 @@ namespace PriraZo.Pages
             viewModel.LoadItemsCommand.Execute(null);
 
             HeaderDivider.BackgroundColor = Color.FromRgba(0, 0, 0, .1);
+            Contract_Picker.SelectedIndexChanged += (s, e) => Contract_Picker_ItemSelected(s, null);
         }
 
         protected override void OnBindingContextChanged()

@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace PriraZo.Pages
 {
-    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class QuoteboardPage : ContentPage
     {
         private StackLayout SectorList;
@@ -15,7 +14,7 @@ namespace PriraZo.Pages
 
         private void InitializeComponent()
         {
-            var productTemplate = new DataTemplate(LoadProductTemplate);
+            var productTemplate = new DataTemplate(LoadQuoteTemplate);
             Resources = new ResourceDictionary { { "ProductTemplate", productTemplate } };
 
             var titleLabel = new Label
@@ -105,7 +104,7 @@ namespace PriraZo.Pages
                 IsPullToRefreshEnabled = false,
                 SelectionMode = ListViewSelectionMode.None,
                 SeparatorVisibility = SeparatorVisibility.None,
-                ItemTemplate = new DataTemplate(LoadQuoteTemplate),
+                ItemTemplate = new DataTemplate(new ContractCellTemplate { root = this, parentValues = new object[] { this } }.LoadDataTemplate),
                 Footer = new FooterDisclaimer()
             };
             ItemsListView.SetBinding(VisualElement.IsVisibleProperty,

@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 namespace PriraZo.Pages
 {
     [Xamarin.Forms.Xaml.XamlFilePathAttribute("Pages\\QuoteboardPage.xaml")]
-    [Xamarin.Forms.Xaml.XamlCompilationAttribute(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
     public partial class QuoteboardPage : global::Xamarin.Forms.ContentPage
     {
         /// <summary>

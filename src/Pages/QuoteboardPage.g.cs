@@ -8,6 +8,10 @@ namespace PriraZo.Pages {
         
         private sealed partial class ContractCellTemplate {
             
+            internal QuoteboardPage root;
+            
+            internal object[] parentValues;
+            
             internal object LoadDataTemplate() {
                 ViewCell viewCell = new ViewCell();
                 NameScope nameScope = new NameScope();
@@ -66,8 +70,8 @@ namespace PriraZo.Pages {
                 Icon arrowIcon = new Icon();
                 arrowIcon.HeightRequest = 24D;
                 arrowIcon.HorizontalOptions = LayoutOptions.EndAndExpand;
-                arrowIcon.SetValue(Icon.IconColorProperty, FindResource("AlternateLightBackgroundColor"));
-                arrowIcon.SetValue(Icon.ResourceIdProperty, "arrow-circle-right");
+                arrowIcon.SetValue(Controls.Icon.IconColorProperty, FindResource("AlternateLightBackgroundColor"));
+                arrowIcon.SetValue(Controls.Icon.ResourceIdProperty, "arrow-circle-right");
                 arrowIcon.VerticalOptions = LayoutOptions.CenterAndExpand;
                 arrowIcon.WidthRequest = 24D;
                 footer.Children.Add(arrowIcon);

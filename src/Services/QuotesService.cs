@@ -28,7 +28,7 @@ namespace PriraZo.Services
             // keeps the old one.
             _client = new HttpClient()
             {
-                BaseAddress = new Uri("https://ondemand.websol.barchart.com/")
+                BaseAddress = new Uri(Statics.MarketDataUrl)
             };
 
             _client.DefaultRequestHeaders.Accept.Clear();

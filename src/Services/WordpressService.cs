@@ -169,11 +169,11 @@ namespace PriraZo.Services
 
                     bool registered = results.TryGetValue(token, out _);
 
-                    // Two devices is the cap. A token already among two is NotUnique. At two with
-                    // a new token, the method returns Registered without registering it.
+                    // Two devices is the cap. A token already among two is let in; a new token at
+                    // two is refused.
                     if (results.Count == 2)
                     {
-                        return registered ? AnthemDeviceStatus.NotUnique : AnthemDeviceStatus.Registered;
+                        return registered ? AnthemDeviceStatus.Registered : AnthemDeviceStatus.LimitReached;
                     }
                     else if (results.Count > 2)
                     {

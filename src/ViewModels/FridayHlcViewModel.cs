@@ -57,7 +57,7 @@ namespace PriraZo.ViewModels
             var data = "[]";
             var client = new HttpClient
             {
-                BaseAddress = new Uri("https://quotes.example/?id=friday-hl&symbol=" + symbol)
+                BaseAddress = new Uri(Utils.Statics.FridayHlcUrl + "?id=friday-hl&symbol=" + symbol)
             };
 
             client.DefaultRequestHeaders.Accept.Clear();

@@ -57,7 +57,7 @@ namespace PriraZo.ViewModels
                 };
 
 
-                var URL = "https://ondemand.websol.barchart.com/getGrainBids.json?apikey=" + Utils.Statics.BarchartAPI + "&zipCode=" + App.ZipCode;
+                var URL = Utils.Statics.MarketDataUrl + "getGrainBids.json?apikey=" + Utils.Statics.BarchartAPI + "&zipCode=" + App.ZipCode;
 
                 try
                 {
@@ -119,7 +119,7 @@ namespace PriraZo.ViewModels
             }
             else
             {
-                (Application.Current.MainPage as Menu).Detail = (new NavigationPage(new NoInternetPage("Quotes are unavailable at this time.")));
+                (Application.Current.MainPage as Pages.Menu).Detail = (new NavigationPage(new NoInternetPage("Quotes are unavailable at this time.")));
             }
             return bids;
         }

@@ -168,7 +168,7 @@ namespace PriraZo.ViewModels
         /// </summary>
         private void Refresh(string CurrentTab)
         {
-            Application.Current.MainPage = new Menu();
+            Application.Current.MainPage = new Pages.Menu();
         }
 
         private void _WordpressNewsVM_PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)

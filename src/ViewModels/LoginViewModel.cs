@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using WordPressPCL.Models;
 using Xamarin.Essentials;
 using Xamarin.Forms;
+using Menu = PriraZo.Pages.Menu;
 
 namespace PriraZo.ViewModels
 {

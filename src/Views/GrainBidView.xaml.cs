@@ -30,14 +30,14 @@ namespace PriraZo.Views
 
             ZipDisplay.Text = App.ZipCode;
 
-            viewModel.Items.CollectionChanged += Items_CollectionChanged;
+            viewModel.PropertyChanged += Items_Changed;
         }
 
-        void Items_CollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
+        void Items_Changed(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
-            // The notice shows whenever the list is empty after any change, including a reload
-            // that clears it.
-            NoResults.IsVisible = viewModel.Items.Count == 0;
+            // The view model replaces Items on each load, so the notice follows each new list.
+            if (e.PropertyName == nameof(viewModel.Items))
+                NoResults.IsVisible = viewModel.Items.Count == 0;
         }
 
         async void OnItemSelected(object sender, SelectedItemChangedEventArgs args)

@@ -1,0 +1,7 @@
+namespace PriraZo.Interfaces
+{
+    public interface IBaseUrl
+    {
+        string Get();
+    }
+}

@@ -1,0 +1,7 @@
+namespace PriraZo.Interfaces
+{
+    public interface IMediaService
+    {
+        void SaveImageFromByte(byte[] imageByte, string filename);
+    }
+}

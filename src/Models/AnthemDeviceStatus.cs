@@ -1,0 +1,10 @@
+namespace PriraZo.Models
+{
+    public enum AnthemDeviceStatus
+    {
+        Registered,
+        NotRegistered,
+        LimitReached,
+        NotUnique
+    }
+}
