@@ -74,8 +74,9 @@ namespace PriraZo.Pages
 
         private void SwipeGestureRecognizer_Swiped(object sender, SwipedEventArgs e)
         {
-            ((Menu)Parent).Detail = new NavigationPage(new HomeTabs("Home"));
-            ((Menu)Parent).IsPresented = false;
+            // The page sits in a NavigationPage, so the Menu is the app's MainPage, not its Parent.
+            ((Menu)Application.Current.MainPage).Detail = new NavigationPage(new HomeTabs("Home"));
+            ((Menu)Application.Current.MainPage).IsPresented = false;
         }
     }
 }

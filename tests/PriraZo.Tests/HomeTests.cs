@@ -4,6 +4,7 @@ using PriraZo.Views;
 using Telerik.XamarinForms.Primitives;
 using Xamarin.Forms;
 using Xunit;
+using Menu = PriraZo.Pages.Menu;
 
 namespace PriraZo.Tests
 {
@@ -82,7 +83,7 @@ namespace PriraZo.Tests
         }
 
         [Fact]
-        public void RefreshRebuildsTheMenuAndLoadsTheHomeAgain()
+        public void RefreshAndSwipeLoadTheHomeAgain()
         {
             using var t = new TestApp(signedIn: true);
             var first = t.App.MainPage;
@@ -91,6 +92,15 @@ namespace PriraZo.Tests
             Assert.NotSame(first, t.App.MainPage);
             var home = Assert.IsType<HomeTabs>(t.Top);
             Assert.True(t.RunUntil(() => TestApp.Find<WeekendReportView>(home) != null), t.Output);
+
+            // A swipe on the tabs opens a new home in the same Menu and closes the flyout.
+            var menu = (Menu)t.App.MainPage;
+            menu.IsPresented = true;
+            TestApp.Find<RadTabView>(home).GestureRecognizers.OfType<SwipeGestureRecognizer>().Single().SendSwiped(TestApp.Find<RadTabView>(home), SwipeDirection.Right);
+            Assert.Same(menu, t.App.MainPage);
+            Assert.NotSame(home, t.Top);
+            Assert.IsType<HomeTabs>(t.Top);
+            Assert.False(menu.IsPresented);
         }
     }
 }

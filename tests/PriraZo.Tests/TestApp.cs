@@ -66,6 +66,7 @@ namespace PriraZo.Tests
             Host.Init();
             App = new App();
             Host.Attach(App);
+            App.SendStart();
             if (signedIn)
             {
                 Assert.True(RunUntil(() => App.MainPage is Menu), Output);
