@@ -68,7 +68,7 @@ namespace PriraZo.Pages
                         HorizontalAxis = new DateTimeContinuousAxis
                         {
                             LabelFitMode = AxisLabelFitMode.Rotate,
-                            LabelFormat = "H:mm tt",
+                            LabelFormat = "h:mm tt",
                             LineColor = Color.FromHex("#A9A9A9"),
                             MajorStep = 60,
                             MajorStepUnit = TimeInterval.Minute,

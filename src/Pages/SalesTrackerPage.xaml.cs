@@ -34,9 +34,10 @@ namespace PriraZo.Pages
         private void ProductPicker_SelectionChanged(object sender, EventArgs e)
         {
             var picker = sender as RadListPicker;
-            if (picker != null)
+            // A cleared selection keeps the last product.
+            if (picker?.SelectedItem != null)
             {
-                // Throws if the selected item is not an STProduct, including a null selection.
+                // Throws if the selected item is not an STProduct.
                 viewModel.SelectedId = ((WordPressPCL.Models.STProduct)picker.SelectedItem).Id;
             }
         }

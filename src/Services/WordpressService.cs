@@ -131,9 +131,8 @@ namespace PriraZo.Services
             }
             catch (OperationCanceledException)
             {
-                // A timeout counts as success because the server may already have applied the
-                // update.
-                return true;
+                // A timeout counts as failure: the update may not have been applied.
+                return false;
             }
             catch (Exception ex)
             {

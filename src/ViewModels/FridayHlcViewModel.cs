@@ -5,6 +5,7 @@ using Xamarin.Forms;
 using PriraZo.Interfaces;
 using System.Net.Http.Headers;
 using System.Net.Http;
+using Microsoft.AppCenter.Crashes;
 
 namespace PriraZo.ViewModels
 {
@@ -52,25 +53,34 @@ namespace PriraZo.ViewModels
 
         private string GetQuoteData(string symbol)
         {
-            // Non-success responses leave this empty JSON array, so the chart still receives valid
-            // data.
+            // Non-success responses and failed requests leave this empty JSON array, so the chart
+            // still receives valid data.
             var data = "[]";
-            var client = new HttpClient
+            using (var client = new HttpClient
             {
                 BaseAddress = new Uri(Utils.Statics.FridayHlcUrl + "?id=friday-hl&symbol=" + symbol)
-            };
-
-            client.DefaultRequestHeaders.Accept.Clear();
-            client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
-            // The timeout applies per request, so building the page can wait up to about 20
-            // seconds for both symbols.
-            client.Timeout = TimeSpan.FromSeconds(10);
-
-            var response = client.GetAsync("").Result; // Blocking call
-
-            if (response.IsSuccessStatusCode)
+            })
             {
-                data = response.Content.ReadAsStringAsync().Result;
+                client.DefaultRequestHeaders.Accept.Clear();
+                client.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("application/json"));
+                // The timeout applies per request, so building the page can wait up to about 20
+                // seconds for both symbols.
+                client.Timeout = TimeSpan.FromSeconds(10);
+
+                try
+                {
+                    using (var response = client.GetAsync("").Result) // Blocking call
+                    {
+                        if (response.IsSuccessStatusCode)
+                        {
+                            data = response.Content.ReadAsStringAsync().Result;
+                        }
+                    }
+                }
+                catch (Exception ex)
+                {
+                    Crashes.TrackError(ex);
+                }
             }
             // Turns each leading quoted date into a JavaScript Date.parse call, so
             // ["2020-01-03",5] becomes [Date.parse('2020-01-03'),5].

@@ -119,7 +119,8 @@ namespace PriraZo.ViewModels
             }
             else
             {
-                (Application.Current.MainPage as Pages.Menu).Detail = (new NavigationPage(new NoInternetPage("Quotes are unavailable at this time.")));
+                // The load runs on a worker thread, and pages change only on the main thread.
+                Device.BeginInvokeOnMainThread(() => (Application.Current.MainPage as Pages.Menu).Detail = (new NavigationPage(new NoInternetPage("Quotes are unavailable at this time."))));
             }
             return bids;
         }

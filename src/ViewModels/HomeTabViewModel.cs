@@ -190,6 +190,8 @@ namespace PriraZo.ViewModels
         /// </summary>
         private void ChangeSelectedTab(string NewTab)
         {
+            // One tab at a time: the others are switched off first.
+            this.Home = this.MarketPack = this.Alerts = this.Quotes = this.PriceTargets = false;
             switch (NewTab)
             {
                 case "Home":

@@ -132,12 +132,11 @@ namespace PriraZo.ViewModels
         public string LoginFailedMessage
         {
             get { return this._LoginFailedMessage; }
-            // Any assignment, even an empty string, sets LoginFailed to true; Login clears
-            // LoginFailed first and then sets this, so it ends up true.
+            // A message sets LoginFailed to true; an empty one clears it.
             set
             {
                 this._LoginFailedMessage = value;
-                LoginFailed = true;
+                LoginFailed = !string.IsNullOrEmpty(value);
                 this.OnPropertyChanged(nameof(LoginFailedMessage));
             }
         }
@@ -222,7 +221,6 @@ namespace PriraZo.ViewModels
         public async void Login()
         {
             LoginFailed = false;
-            // Empty message here sets LoginFailed back to true; see the LoginFailedMessage setter.
             LoginFailedMessage = "";
             IsBusy = true;
             if (!string.IsNullOrEmpty(UserName) && !string.IsNullOrEmpty(Password))

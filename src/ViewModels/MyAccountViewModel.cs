@@ -1,4 +1,5 @@
 using CommonServiceLocator;
+using Microsoft.AppCenter.Crashes;
 using PriraZo.Services;
 using System;
 using System.Collections.Generic;
@@ -171,21 +172,29 @@ namespace PriraZo.ViewModels
                execute: async (value) => await this.UpdateUser());
 
             // Fire-and-forget load; CurrentUser is null until it finishes, and UpdateUser before
-            // then throws.
+            // then reports an error.
             LoaduserDetailsAsync();
         }
 
         private async void LoaduserDetailsAsync()
         {
-            this.CurrentUser = await this._wordpressService.GetUserAsync();
+            try
+            {
+                this.CurrentUser = await this._wordpressService.GetUserAsync();
 
-            // Nulls become empty strings so the comparisons in UpdateUser treat null and "" as the
-            // same.
-            this.FirstName = this.CurrentUser.FirstName ?? string.Empty;
-            this.LastName = this.CurrentUser.LastName ?? string.Empty;
-            this.DisplayName = this.CurrentUser.Name ?? string.Empty;
-            this.Email = this.CurrentUser.Email ?? string.Empty;
-            this.Phone = this.CurrentUser.BillingPhone ?? string.Empty;
+                // Nulls become empty strings so the comparisons in UpdateUser treat null and "" as the
+                // same.
+                this.FirstName = this.CurrentUser.FirstName ?? string.Empty;
+                this.LastName = this.CurrentUser.LastName ?? string.Empty;
+                this.DisplayName = this.CurrentUser.Name ?? string.Empty;
+                this.Email = this.CurrentUser.Email ?? string.Empty;
+                this.Phone = this.CurrentUser.BillingPhone ?? string.Empty;
+            }
+            catch (Exception ex)
+            {
+                // A failed or empty fetch leaves CurrentUser null, and UpdateUser then refuses.
+                Crashes.TrackError(ex);
+            }
         }
 
 
@@ -247,6 +256,12 @@ namespace PriraZo.ViewModels
                 }
             }
 
+            if (this.CurrentUser == null)
+            {
+                this.Message = "There was an error updating your information.";
+                return false;
+            }
+
             // Each field is sent only if it differs from the loaded value. Example: a changed
             // phone number alone sends just billing_phone.
             if (!(this.CurrentUser.FirstName ?? string.Empty).Equals(this.FirstName))
@@ -276,6 +291,13 @@ namespace PriraZo.ViewModels
 
                 if (UpdateSuccessful)
                 {
+                    // The saved values stand in for the loaded ones now, so the next save compares
+                    // with them.
+                    this.CurrentUser.FirstName = this.FirstName;
+                    this.CurrentUser.LastName = this.LastName;
+                    this.CurrentUser.Email = this.Email;
+                    this.CurrentUser.Name = this.DisplayName;
+                    this.CurrentUser.BillingPhone = this.Phone;
                     this.Message = "Your information has been updated.";
                     if (IsPasswordChanging)
                     {

@@ -1,5 +1,6 @@
 using System.Linq;
 using PriraZo.Pages;
+using PriraZo.ViewModels;
 using PriraZo.Views;
 using Telerik.XamarinForms.Primitives;
 using Xamarin.Forms;
@@ -54,6 +55,12 @@ namespace PriraZo.Tests
                 Assert.Equal(new[] { i }, Enumerable.Range(0, 5).Where(n => tabs[n].IsSelected));
                 Assert.Equal(i == 0, !title.IsVisible);
             }
+
+            // The view model's own tab command leaves one tab on, too.
+            var model = new HomeTabViewModel("Home");
+            model.ChangeTab.Execute("Quotes & Charts");
+            Assert.Equal(new[] { false, false, false, true, false }, new[] { model.Home, model.MarketPack, model.Alerts, model.Quotes, model.PriceTargets });
+            Assert.Equal("Quotes", model.Title);
         }
 
         [Fact]

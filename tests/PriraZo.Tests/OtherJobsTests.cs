@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using Plugin.Connectivity;
 using Plugin.FirebasePushNotification;
 using PriraZo.Controls;
 using PriraZo.Models.Barchart;
@@ -70,6 +71,27 @@ namespace PriraZo.Tests
         }
 
         [Fact]
+        public void GrainBidsOfflineShowTheNoInternetPage()
+        {
+            using var t = new TestApp(signedIn: true);
+            try
+            {
+                CrossConnectivity.Current.IsConnected = false;
+                // A phone lets only its main thread change the pages.
+                bool offMain = false;
+                t.App.MainPage.PropertyChanged += (s, e) => offMain |= e.PropertyName == "Detail" && Device.IsInvokeRequired;
+                Open(t, "Grain Bids");
+                Assert.True(t.RunUntil(() => t.Top is NoInternetPage), t.Output);
+                Assert.False(t.RunUntil(() => !(t.Top is NoInternetPage), 1), t.Output);
+                Assert.False(offMain);
+            }
+            finally
+            {
+                CrossConnectivity.Current.IsConnected = true;
+            }
+        }
+
+        [Fact]
         public void ZipEntryTakesFiveDigitsKeepsLeadingZerosAndTellsOfNoResults()
         {
             using var t = new TestApp(signedIn: true);
@@ -118,6 +140,12 @@ namespace PriraZo.Tests
             web.InvokeAction("data:image/png;base64,iVBORw0K");
             Assert.Contains("ALERT: Error", t.Output);
             Assert.Single(Directory.GetFiles(pictures));
+
+            // With the feed down, the page still builds, with no points.
+            Environment.SetEnvironmentVariable("PRIRAZO_SERVER_URL", "http://127.0.0.1:" + TestApp.ClosedPort() + "/");
+            html = ((HtmlWebViewSource)TestApp.Find<HybridWebView>(Open(t, "Friday High-Low-Close")).Source).Html;
+            Assert.Contains("[\"Soybeans\", [],", html);
+            Assert.Contains("[\"Corn\", [],", html);
         }
 
         [Fact]
@@ -144,6 +172,9 @@ namespace PriraZo.Tests
             picker.SelectedItem = products[2];
             Assert.True(t.RunUntil(() => Shown(page, none)), t.Output);
             Assert.Empty(tables.Children);
+
+            picker.SelectedItem = null;
+            Assert.Equal(products[2].Id, vm.SelectedId);
         }
 
         [Fact]

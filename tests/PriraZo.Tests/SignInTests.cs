@@ -111,6 +111,10 @@ namespace PriraZo.Tests
             Assert.Equal(2, devices.Count);
             Assert.Contains("device-token-kitchen-tablet", devices.Keys);
             Assert.Contains(CrossToken(), devices.Keys);
+
+            // At two devices, one of them this one, the next start lets it in again.
+            using var again = new TestApp(device: Environment.GetEnvironmentVariable("XDG_DATA_HOME"), server: t.Server);
+            Assert.True(again.RunUntil(() => again.App.MainPage is Menu), again.Output);
         }
 
         [Fact]
@@ -156,6 +160,31 @@ namespace PriraZo.Tests
             var site = new WordpressService();
             Wait(() => site.LoginAsync(TestApp.User, TestApp.Password));
             Assert.Equal("515-555-0199", Wait(site.GetUserAsync).BillingPhone);
+
+            // Changing it back is a change too.
+            Field(page, "Phone").Text = "515-555-0142";
+            TestApp.Find<Button>(page, b => b.Text == "Update").SendClicked();
+            Assert.True(t.RunUntil(() => Wait(site.GetUserAsync).BillingPhone == "515-555-0142"), t.Output);
+        }
+
+        [Fact]
+        public void MyAccount_WhenTheSiteDoesNotAnswer_TellsOfTheError()
+        {
+            using var t = new TestApp(signedIn: true);
+            var page = OpenMyAccount(t);
+            // A site that takes the request and never answers.
+            var silent = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+            silent.Start();
+            Environment.SetEnvironmentVariable("PRIRAZO_SERVER_URL", "http://127.0.0.1:" + ((System.Net.IPEndPoint)silent.LocalEndpoint).Port + "/");
+            Field(page, "Phone").Text = "515-555-0199";
+            Update(t, page, "There was an error updating your information.");
+            silent.Stop();
+
+            // With the site down, the page opens empty and an update is refused.
+            Wait(async () => { await t.Server.StopAsync(); return true; });
+            page = OpenFromMenu(t, "My Account");
+            Field(page, "Phone").Text = "515-555-0199";
+            Update(t, page, "There was an error updating your information.");
         }
 
         [Theory]

@@ -47,11 +47,7 @@ namespace PriraZo.Tests
             Environment.SetEnvironmentVariable("XDG_DATA_HOME", device ?? Directory.CreateTempSubdirectory("prirazo-").FullName);
             if (server == null)
             {
-                var listener = new TcpListener(IPAddress.Loopback, 0);
-                listener.Start();
-                int port = ((IPEndPoint)listener.LocalEndpoint).Port;
-                listener.Stop();
-                _server = server = StubServer.Create("http://127.0.0.1:" + port);
+                _server = server = StubServer.Create("http://127.0.0.1:" + ClosedPort());
                 server.StartAsync().GetAwaiter().GetResult();
             }
             Url = server.Urls.First() + "/";
@@ -71,6 +67,16 @@ namespace PriraZo.Tests
             {
                 Assert.True(RunUntil(() => App.MainPage is Menu), Output);
             }
+        }
+
+        /// <summary>A free loopback port, where nothing listens: a server that is down.</summary>
+        public static int ClosedPort()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            return port;
         }
 
         /// <summary>The stand-in server this run started, to share with a second device.</summary>
