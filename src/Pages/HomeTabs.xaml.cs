@@ -55,12 +55,12 @@ namespace PriraZo.Pages
         async void Product_Tapped(object sender, System.EventArgs args)
         {
             // Only taps carrying a parameter navigate; the parameter is passed to QuoteProductPage
-            // as the product's url.
-            var x = args as TappedEventArgs;
-            if (x != null)
+            // as the product's symbol.
+            var tappedEventArgs = args as TappedEventArgs;
+            if (tappedEventArgs != null)
             {
-                var url = x.Parameter.ToString();
-                await Navigation.PushAsync(new QuoteProductPage(url));
+                var symbol = tappedEventArgs.Parameter.ToString();
+                await Navigation.PushAsync(new QuoteProductPage(symbol));
             }
         }
 

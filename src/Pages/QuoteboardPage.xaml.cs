@@ -59,13 +59,13 @@ namespace PriraZo.Pages
 
 		private async void Contract_Tapped(object sender, EventArgs e)
 		{
-			StackLayout myLabel = sender as StackLayout;
+			StackLayout rowLayout = sender as StackLayout;
 
-			if (myLabel != null)
+			if (rowLayout != null)
 			{
-				var repeater = myLabel.Parent as Controls.RepeaterView;
+				var repeater = rowLayout.Parent as Controls.RepeaterView;
 
-				Result result = (Result)myLabel.BindingContext;
+				Result result = (Result)rowLayout.BindingContext;
 				// Reads the product's other contracts from the enclosing RepeaterView's binding
 				// context, which must be a CombinedProduct.
 				List<ShortResult> symbolContracts = ((CombinedProduct)repeater.BindingContext).shortResults;
@@ -73,9 +73,9 @@ namespace PriraZo.Pages
 			}
 		}
 
-		private void ToggleLoader(bool v)
+		private void ToggleLoader(bool isBusy)
 		{
-			viewModel.IsBusy = v;
+			viewModel.IsBusy = isBusy;
 
 		}
 	}

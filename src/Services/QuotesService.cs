@@ -108,11 +108,11 @@ namespace PriraZo.Services
 
             List<HistoricalResult> historicalData = new List<HistoricalResult>();
 
-            string enddate = string.Format("{0:yyyyMMdd}", DateTime.Today);
+            string startdate = string.Format("{0:yyyyMMdd}", DateTime.Today);
 
             // Only a start date of today is given, so the feed returns today's five-minute bars up
-            // to now; the variable name enddate is the start date here.
-            string url = string.Format("getHistory.json?apikey={0}&symbol={1}&type=minutes&interval=5&startDate={2}", Statics.BarchartAPI, Symbol, enddate);
+            // to now.
+            string url = string.Format("getHistory.json?apikey={0}&symbol={1}&type=minutes&interval=5&startDate={2}", Statics.BarchartAPI, Symbol, startdate);
 
             try
             {

@@ -89,23 +89,23 @@ namespace PriraZo.ViewModels
                     // Groups each elevator's flat bid list by commodity display name, one
                     // SingleProductBids per name. Example: three bids for Corn, Corn and Soybeans
                     // give two groups holding 2 and 1 bids.
-                    foreach (var bid in bids)
+                    foreach (var elevator in bids)
                     {
-                        bid.Bids = new List<SingleProductBids>();
-                        foreach (var b in bid.bids)
+                        elevator.Bids = new List<SingleProductBids>();
+                        foreach (var bid in elevator.bids)
                         {
-                            var bidName = b.commodity_display_name;
+                            var bidName = bid.commodity_display_name;
                             // Skips names already grouped, so each commodity appears once, in the
                             // order it first shows up.
-                            if (!bid.Bids.Any(x => x.name == bidName))
+                            if (!elevator.Bids.Any(x => x.name == bidName))
                             {
                                 var newBid = new SingleProductBids()
                                 {
                                     name = bidName,
-                                    bids = bid.bids.Where(x => x.commodity_display_name.Equals(bidName)).ToList()
+                                    bids = elevator.bids.Where(x => x.commodity_display_name.Equals(bidName)).ToList()
                                 };
 
-                                bid.Bids.Add(newBid);
+                                elevator.Bids.Add(newBid);
                             }
                         }
                     }

@@ -20,16 +20,16 @@ namespace PriraZo.ViewModels
         WordpressService _wordpressService;
         public ICommand UpdateUserCommand { get; set; }
 
-        private string _fistName;
+        private string _firstName;
         public string FirstName
         {
             get
             {
-                return this._fistName;
+                return this._firstName;
             }
             set
             {
-                this._fistName = value;
+                this._firstName = value;
                 this.OnPropertyChanged("FirstName");
             }
         }
@@ -173,10 +173,10 @@ namespace PriraZo.ViewModels
 
             // Fire-and-forget load; CurrentUser is null until it finishes, and UpdateUser before
             // then reports an error.
-            LoaduserDetailsAsync();
+            LoadUserDetailsAsync();
         }
 
-        private async void LoaduserDetailsAsync()
+        private async void LoadUserDetailsAsync()
         {
             try
             {
@@ -203,7 +203,7 @@ namespace PriraZo.ViewModels
             bool IsPasswordChanging = false;
             Dictionary<string, string> newUserFields = new Dictionary<string, string>();
 
-            var val = new List<string>()
+            var passwords = new List<string>()
             {
                 this.CurrentPassword,
                 this.NewPassword,
@@ -212,10 +212,10 @@ namespace PriraZo.ViewModels
 
             // Typing in any password box means a password change is intended; all three boxes must
             // then pass every check, or the whole update stops, profile changes included.
-            if (val.Any(s => !string.IsNullOrEmpty(s)))
+            if (passwords.Any(s => !string.IsNullOrEmpty(s)))
             {
                 //Need all 3 values to make sure they are changing their password
-                if (val.All(s => !string.IsNullOrEmpty(s)))
+                if (passwords.All(s => !string.IsNullOrEmpty(s)))
                 {
                     // Checked against the password stored on the device, not the server; .Result
                     // blocks until the read finishes. With no stored password, the check never
