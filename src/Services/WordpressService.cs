@@ -232,9 +232,7 @@ namespace PriraZo.Services
                     registrationData.Add("dev_type", "dev_android");
                 }
 
-                var response = await _wordPressClient.RegisterFirebaseToken(registrationData);
-
-                return response;
+                return await _wordPressClient.RegisterFirebaseToken(registrationData);
             }
             catch (Exception ex)
             {
@@ -247,9 +245,7 @@ namespace PriraZo.Services
         {
             try
             {
-                var response = await _wordPressClient.UnRegisterFirebaseToken(token);
-
-                return response;
+                return await _wordPressClient.UnRegisterFirebaseToken(token);
             }
             catch (Exception ex)
             {

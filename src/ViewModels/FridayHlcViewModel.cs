@@ -42,12 +42,11 @@ namespace PriraZo.ViewModels
             // These tokens must match the placeholders in the embedded FridayHlc.html resource
             // exactly, or they stay in the page unreplaced.
             var htmlString = fileContents.Replace("[#height#]", HtmlHeight).Replace("[#SoybeanData#]", SoybeanData).Replace("[#CornData#]", CornData);
-            var source = new HtmlWebViewSource()
+            return new HtmlWebViewSource()
             {
                 BaseUrl = baseUrl,
                 Html = htmlString
             };
-            return source;
 
         }
 

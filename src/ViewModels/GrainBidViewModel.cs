@@ -120,7 +120,7 @@ namespace PriraZo.ViewModels
             else
             {
                 // The load runs on a worker thread, and pages change only on the main thread.
-                Device.BeginInvokeOnMainThread(() => (Application.Current.MainPage as Pages.Menu).Detail = (new NavigationPage(new NoInternetPage("Quotes are unavailable at this time."))));
+                Device.BeginInvokeOnMainThread(() => (Application.Current.MainPage as Pages.Menu).Detail = new NavigationPage(new NoInternetPage("Quotes are unavailable at this time.")));
             }
             return bids;
         }
@@ -145,8 +145,7 @@ namespace PriraZo.ViewModels
         {
             // Task.FromResult does not make GetBids asynchronous; it still blocks the thread it
             // runs on.
-            var items = await Task.FromResult(GetBids());
-            return items;
+            return await Task.FromResult(GetBids());
         }
 
         private async Task LoadItemsInBackground()
